@@ -89,11 +89,12 @@ namespace SqlServerStandIn
 						Send();
 					}
 				}
-				catch (EndOfStreamException)
-				{
-				}
 				catch (IOException)
 				{
+				}
+				catch (Exception exception)
+				{
+					Console.WriteLine(exception.Message);
 				}
 			}
 		}
